@@ -78,7 +78,7 @@ white_avg = (white_line+white_cross)/2;
 black_avg = (black_line+black_cross)/2;
 middle_value = black_avg+((white_avg-black_avg)/2);
 middle_value_line = black_line+((white_line-black_line)/2);
-middle_value_cross = black_line+((white_cross-black_cross)/2);
+middle_value_cross = black_cross+((white_cross-black_cross)/2);
 difference = 4;
 // Half of 55, so wheel_radius = 27.5 and rotate_radius = 82.5, in the same units.
 wheel_radius = (Primitive)55/2;
@@ -139,13 +139,13 @@ internal static void move_until_balls() {
 SmallBasicEV3Extension.Motor.ResetCount(port_motors);
 // n counts calls; main branches on it after the first call.
 n = n+1;
-while (Microsoft.SmallBasic.Library.Primitive.ConvertToBoolean(Microsoft.SmallBasic.Library.Primitive.op_And(SmallBasicEV3Extension.Sensor.ReadRawValue(port_ultrasonic_sens, 0)>dist_to_second_balls_lay, (SmallBasicEV3Extension.Motor.GetCount(port_motor_left)+SmallBasicEV3Extension.Motor.GetCount(port_motor_right)/2)<n_degreese))) {
+while (Microsoft.SmallBasic.Library.Primitive.ConvertToBoolean(Microsoft.SmallBasic.Library.Primitive.op_And(SmallBasicEV3Extension.Sensor.ReadRawValue(port_ultrasonic_sens, 0)>dist_to_second_balls_lay, ((SmallBasicEV3Extension.Motor.GetCount(port_motor_left)+SmallBasicEV3Extension.Motor.GetCount(port_motor_right))/2)<n_degreese))) {
 SmallBasicEV3Extension.Motor.StartPower(port_motor_left, motor_power);
 SmallBasicEV3Extension.Motor.StartPower(port_motor_right, motor_power);
 }
 SmallBasicEV3Extension.Motor.Stop(port_motors, "true");
 // stop = 1 marks that the drive ended on the encoder limit rather than on an ultrasonic reading.
-if (Microsoft.SmallBasic.Library.Primitive.ConvertToBoolean(((SmallBasicEV3Extension.Motor.GetCount(port_motor_left)+SmallBasicEV3Extension.Motor.GetCount(port_motor_right)/2)>=n_degreese))) {
+if (Microsoft.SmallBasic.Library.Primitive.ConvertToBoolean((((SmallBasicEV3Extension.Motor.GetCount(port_motor_left)+SmallBasicEV3Extension.Motor.GetCount(port_motor_right))/2)>=n_degreese))) {
 stop = 1;
 }
 }
@@ -160,7 +160,7 @@ SmallBasicEV3Extension.Motor.Stop(port_motors, "true");
 
 /// <summary>
 /// Squares the robot on a dark line using both reflected-light sensors. Each wheel is driven by the
-/// error of the opposite sensor, so a side whose sensor is on black slows to near zero or reverses
+/// error of its own side's sensor, so a side whose sensor is on black slows to near zero or reverses
 /// while the other side still advances.
 /// </summary>
 internal static void line_aligment() {
@@ -175,8 +175,8 @@ finish = 1;
 }
 error_left = SmallBasicEV3Extension.Sensor.ReadPercent(port_sens_cross)-middle_value;
 error_right = SmallBasicEV3Extension.Sensor.ReadPercent(port_sens_line)-middle_value;
-motor_left_speed = error_right*k_aligment;
-motor_right_speed = error_left*k_aligment;
+motor_left_speed = error_left*k_aligment;
+motor_right_speed = error_right*k_aligment;
 SmallBasicEV3Extension.Motor.StartPower(port_motor_left, motor_left_speed);
 SmallBasicEV3Extension.Motor.StartPower(port_motor_right, motor_right_speed);
 }
@@ -343,7 +343,7 @@ move_until_balls();
 if (Microsoft.SmallBasic.Library.Primitive.ConvertToBoolean((n==1))) {
 f_dist = dist_between_balls;
 dist_to_degrees();
- SmallBasicEV3Extension.Motor.MoveSync(port_motors, -motor_power, -motor_power, f_dist*2, "true");
+ SmallBasicEV3Extension.Motor.MoveSync(port_motors, -motor_power, -motor_power, degrees*2, "true");
 grab_ball_45();
 }
 else {

@@ -25,10 +25,12 @@ public class RouteTests {
         string[] expected = {
             "Speaker.Note 5 C4 50", "Speaker.Note 5 E4 50", "Speaker.Note 5 G4 50", "Speaker.Note 5 B4 50",
             "Speaker.Note 5 C5 150", "Speaker.Note 5 C5 70", "Speaker.Note 5 C5 70", "Speaker.Note 5 C5 200",
+            // port 4 on black, port 2 on white: the left wheel backs off while the right one advances
+            "Motor.StartPower A -23.1", "Motor.StartPower D 23.7",
             "Motor.MoveSync AD 40 40 477.85", "Motor.MoveSync AD -40 40 270 true",
             "Sensor.SetMode 4 2", "Sensor.SetMode 4 0",
             "Speaker.Note 60 B3 300", "Motor.StartPower A 40", "Motor.Stop AD true",
-            "Motor.Move B 100 900 true",
+            "Motor.MoveSync AD -40 -40 205.527", "Motor.Move B 100 900 true",
         };
         int found = 0;
         foreach (string command in commands) {
@@ -38,5 +40,12 @@ public class RouteTests {
         }
         Assert.True(found == expected.Length, "missing or out of order: " + expected[Math.Min(found, expected.Length - 1)] + "\n" + string.Join("\n", commands));
         Assert.Equal("Motor.MoveSync AD 40 -40 405 true", commands.Last());
+    }
+
+    [Fact]
+    public void BallSearchEndsOnEncoderLimit() {
+        string[] commands = Run("4 0 15\n2 0 17\n4 2 5\n3 0 255\n");
+        // Steps of 40 a wheel: started 12 times, until the average of both counts reaches 480, past 450.
+        Assert.Equal(12, commands.Count(command => command == "Motor.StartPower A 40"));
     }
 }
