@@ -72,7 +72,7 @@ namespace SmallBasicEV3Extension {
             if (running.TryGetValue(motor, out Primitive power)) {
                 counts[motor] = count = count + power;
             }
-            return count + 0;
+            return count;
         }
 
         public static void Move(Primitive port, Primitive speed, Primitive degrees, Primitive brake) =>
