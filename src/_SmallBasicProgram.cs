@@ -137,7 +137,7 @@ SmallBasicEV3Extension.Motor.Stop(port_motors, "true");
 /// </summary>
 internal static void move_until_balls() {
 SmallBasicEV3Extension.Motor.ResetCount(port_motors);
-// n counts calls; main branches on it after the first call.
+// n counts calls.
 n = n+1;
 while (Microsoft.SmallBasic.Library.Primitive.ConvertToBoolean(Microsoft.SmallBasic.Library.Primitive.op_And(SmallBasicEV3Extension.Sensor.ReadRawValue(port_ultrasonic_sens, 0)>dist_to_second_balls_lay, ((SmallBasicEV3Extension.Motor.GetCount(port_motor_left)+SmallBasicEV3Extension.Motor.GetCount(port_motor_right))/2)<n_degreese))) {
 SmallBasicEV3Extension.Motor.StartPower(port_motor_left, motor_power);
@@ -340,7 +340,7 @@ f_dist = dist_to_ultrasonic;
 dist_to_degrees();
  SmallBasicEV3Extension.Motor.MoveSync(port_motors, -motor_power, -motor_power, degrees, "true");
 move_until_balls();
-if (Microsoft.SmallBasic.Library.Primitive.ConvertToBoolean((n==1))) {
+if (Microsoft.SmallBasic.Library.Primitive.ConvertToBoolean((stop==0))) {
 f_dist = dist_between_balls;
 dist_to_degrees();
  SmallBasicEV3Extension.Motor.MoveSync(port_motors, -motor_power, -motor_power, degrees*2, "true");

@@ -47,5 +47,7 @@ public class RouteTests {
         string[] commands = Run("4 0 15\n2 0 17\n4 2 5\n3 0 255\n");
         // Steps of 40 a wheel: started 12 times, until the average of both counts reaches 480, past 450.
         Assert.Equal(12, commands.Count(command => command == "Motor.StartPower A 40"));
+        // No ball seen ahead: grab_ball_90, with its 5 degree wiggle, not the back-off and grab_ball_45.
+        Assert.Contains("Motor.MoveSync AD 40 -40 5 true", commands);
     }
 }
