@@ -28,7 +28,7 @@ namespace Microsoft.SmallBasic.Library {
         private static Primitive Number(decimal value) => new Primitive(null, value, null);
         private static Primitive Boolean(bool value) => value ? "True" : "False";
 
-        private decimal? AsNumber => number ?? (decimal.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out decimal parsed) ? parsed : (decimal?)null);
+        private decimal? AsNumber => number ?? (decimal.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out decimal parsed) ? parsed : null);
         private decimal Value => AsNumber ?? 0;
 
         public static Primitive operator +(Primitive a, Primitive b) => Number(a.Value + b.Value);
